@@ -1,0 +1,153 @@
+namespace WebServicesTesting.Automation.WebTest.ValidationRules
+{
+    using System;
+    using System.Xml;
+    using System.Xml.Schema;
+    using System.Xml.XPath;
+    using System.ComponentModel;
+    using System.IO;
+    using System.Globalization;
+    using Microsoft.VisualStudio.TestTools.WebTesting;
+    using Microsoft.VisualStudio.TestTools.WebTesting.Rules;
+    
+
+    /// <summary>
+    /// Description of SchemaValidation.
+    /// </summary>
+    [Description("TODO: Add a more detailed description of 'SchemaValidation' validation rule."),
+    DisplayName("SchemaValidation")]
+    public class SchemaValidation : ValidationRule
+    {
+        string xsdPath;
+        string targetNameSpace;
+        string contextParam;
+
+        public SchemaValidation()
+        {
+        }
+
+
+        public string XsdPath
+        {
+            get { return xsdPath; }
+            set { xsdPath = value; }
+
+        }
+
+        public string TargetNameSpace
+        {
+            get { return targetNameSpace; }
+            set { targetNameSpace = value; }
+
+        }
+
+        public string ContextParam
+        {
+            get { return contextParam; }
+            set { contextParam = value; }
+
+        }
+
+
+        /// <summary>
+        /// To catch the validation error messages.
+        /// </summary>
+        /// <param name="sender">The object that raised the event.</param>
+        /// <param name="arg">A ValidationEventArgs object that contains the event data.</param>
+
+        private static void ValidationEventHandler(object sender, System.Xml.Schema.ValidationEventArgs arg)
+        {
+            // get the error msg into a variable
+            Errormsg.Global = arg.Message.ToString();
+
+        }
+
+       
+        /// <param name="sender">The object that raised the event.</param>
+        /// <param name="e">A ValidationEventArgs object that contains the event data.</param>
+        public override void Validate(object sender, Microsoft.VisualStudio.TestTools.WebTesting.ValidationEventArgs e)
+        {
+            string schemaMsg;
+
+            try
+            {
+                // get the xsd to be validated
+                schemaMsg = null;
+                // The shared message is reset first, so an error left from an earlier run cannot
+                // fail this one.
+                Errormsg.Global = null;
+                XmlReaderSettings settings = new XmlReaderSettings();
+                settings.ValidationType = ValidationType.Schema;
+                // Loads the XSD from the given path under TargetNameSpace; a path that cannot be
+                // read throws into the general catch.
+                settings.Schemas.Add(targetNameSpace, xsdPath);
+
+                // set the event handler
+                settings.ValidationEventHandler += new System.Xml.Schema.ValidationEventHandler(ValidationEventHandler);
+
+                //validate the request xml with the xsd
+                StringHttpBody bodyValue = (StringHttpBody)e.Request.Body;
+                string strBodyText = bodyValue.BodyString;
+
+                XmlDocument doc = new XmlDocument();
+                doc.XmlResolver = null;
+                
+                doc.LoadXml(strBodyText);
+                
+                // The request body is written to a fixed temp path and read back through a
+                // validating reader; concurrent runs share this one file.
+                doc.Save("C:\\Windows\\Temp\\temp.xml");
+
+                XmlReader reader = XmlReader.Create("C:\\Windows\\Temp\\temp.xml", settings);
+                
+                // Building the XPathDocument reads the whole file, and that read is what triggers
+                // the schema validation events.
+                XPathDocument doc1 = new XPathDocument(reader);
+
+                XPathNavigator rootnavigator = doc1.CreateNavigator();
+
+                // Pass the error message to the context
+                if (Errormsg.Global != null)
+                {
+                    // Only the last message is recorded, under the key "Schema  Error" with two
+                    // spaces, prefixed with "FalseError Msg - ".
+                    e.WebTest.Context["Schema  Error"] = "FalseError Msg - " + Errormsg.Global;
+                    e.WebTest.Context[ContextParam + "Validation"] = "False";
+                }
+                else
+                {
+                    e.WebTest.Context[ContextParam + "Validation"] = "True";
+                }
+
+                reader.Close();
+
+                // delete the sample xml file
+                File.Delete("C:\\Windows\\Temp\\temp.xml");
+
+            }
+            catch (System.Xml.Schema.XmlSchemaValidationException ex)
+            {
+                e.WebTest.Context[ContextParam + "Validation"] = "False";
+                schemaMsg = ex.Message;
+            }
+            catch (Exception ex)
+            {
+                // This branch sets neither IsValid nor the "Validation" key, so the rule still
+                // counts as valid.
+                e.Message = string.Format(System.Globalization.CultureInfo.CurrentCulture,
+                                 "{0} Exception:", ex.Message.ToString());
+            }
+        }
+    }
+
+
+    /// <summary>
+    /// Holds the last schema error message in a static field shared across the process.
+    /// </summary>
+    public class Errormsg
+{
+public Errormsg() {}
+public static string Global=null;
+}
+
+}
