@@ -98,9 +98,9 @@ namespace WebServicesTesting.Automation
         public void CompareDictionaryWithExpectedArray(Dictionary<int, string> ActualDic, string[,] ArrgetAgeExpected)
         {
 
-            // Length counts every cell of the two-column array, so a 3x2 array gives 6 / 2 - 1 = 2
-            // and rows 0 and 1 are visited.
-            for (int i = 0; i < ArrgetAgeExpected.Length / 2 - 1; i++)
+            // Length counts every cell of the two-column array, so a 3x2 array gives 6 / 2 = 3
+            // and every row is visited.
+            for (int i = 0; i < ArrgetAgeExpected.Length / 2; i++)
             {
                 // Each expected row is searched across every dictionary entry, so dictionary order
                 // does not matter here.
@@ -116,8 +116,8 @@ namespace WebServicesTesting.Automation
 
                     int pass2 = string.Compare(ArrgetAgeExpected[i, 1], kvp.Value);
 
-                    // The asserts below run only when both key and value already matched.
-                    if (pass1 == 0 && pass2 == 0)
+                    // Once the key matches, its value is asserted, so a differing value fails.
+                    if (pass1 == 0)
                     {
                         Assert.AreEqual(0, pass1, "Expected dictionary key doesnt match with Actual dictionary key");
                         Assert.AreEqual(0, pass2, "Expected dictionary value doesn't match with Actual dictionary key");
@@ -743,11 +743,10 @@ namespace WebServicesTesting.Automation
                     }
 
                     
-                    // ToString on a reader value does not return null, so this test never takes
-                    // the continue branch and the method returns false at the first compared
-                    // field.
+                    // Equal texts go on to the next field; the first differing field returns
+                    // false.
                     string s2 = objDB[s].ToString();
-                    if (s2 == null && s1 == null)
+                    if (s2 == s1)
                         continue;
                     else
                     {
