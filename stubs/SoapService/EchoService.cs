@@ -2,7 +2,6 @@
 // the request body it received (an echo), so that a web test runs end to end with no outside
 // service. Start it by hand: dotnet run --project stubs/SoapService -- PORT
 using System;
-using System.IO;
 using System.Net;
 using System.Threading;
 

@@ -4,7 +4,6 @@
 // row counts and errors. Only plain SQL batches: no TLS, no RPC, no transactions.
 // Start it by hand: dotnet run --project stubs/SqlServer -- PORT FILE
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Net;
