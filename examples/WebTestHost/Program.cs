@@ -1,7 +1,8 @@
 // Example host: does the web test engine's part for the rules and plug-ins of this project. It runs
 // a small .webtest file: for each request, the plug-ins' PreRequest, a POST of the body (text/xml)
 // to the URL, the extraction rules, the validation rules, the plug-ins' PostRequest; then it
-// prints each rule's result, the outcome and the context.
+// prints each rule's result, the outcome and the context. A rule or plug-in that throws fails its
+// request.
 // Run: dotnet run --project examples/WebTestHost -- FILE.webtest
 using System;
 using System.Collections.Generic;
@@ -58,7 +59,14 @@ namespace WebTestHost
             Console.WriteLine("Request " + request.Url);
             foreach (WebTestRequestPlugin plugin in rules.OfType<WebTestRequestPlugin>())
             {
-                plugin.PreRequest(webTest, new PreRequestEventArgs(webTest, request));
+                try
+                {
+                    plugin.PreRequest(webTest, new PreRequestEventArgs(webTest, request));
+                }
+                catch (Exception exception)
+                {
+                    PluginFailed(request, plugin, exception);
+                }
             }
 
             WebTestResponse response = new WebTestResponse("");
@@ -118,13 +126,29 @@ namespace WebTestHost
 
             foreach (WebTestRequestPlugin plugin in rules.OfType<WebTestRequestPlugin>())
             {
-                plugin.PostRequest(webTest, new PostRequestEventArgs(webTest, request));
+                try
+                {
+                    plugin.PostRequest(webTest, new PostRequestEventArgs(webTest, request));
+                }
+                catch (Exception exception)
+                {
+                    PluginFailed(request, plugin, exception);
+                }
             }
             Console.WriteLine("  Outcome: " + request.Outcome);
             foreach (KeyValuePair<string, object> entry in webTest.Context)
             {
                 Console.WriteLine("  " + entry.Key + " = " + entry.Value);
             }
+        }
+
+        /// <summary>
+        /// A plug-in that throws is reported and fails its request; the run goes on.
+        /// </summary>
+        private static void PluginFailed(WebTestRequest request, WebTestRequestPlugin plugin, Exception exception)
+        {
+            Console.WriteLine("  " + plugin.GetType().Name + ": " + exception.Message);
+            request.Outcome = Outcome.Fail;
         }
     }
 }

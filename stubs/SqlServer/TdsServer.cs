@@ -4,6 +4,7 @@
 // row counts and errors. Only plain SQL batches: no TLS, no RPC, no transactions.
 // Start it by hand: dotnet run --project stubs/SqlServer -- PORT FILE
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Net;
@@ -215,7 +216,7 @@ namespace WebServicesTesting.Stubs.SqlServer
 
         /// <summary>
         /// Runs a SQL batch (ALL_HEADERS, then UCS-2 text) in SQLite and answers with each result
-        /// set, then a DONE with the rows changed, or an ERROR for a failed statement.
+        /// set, then a DONE with the rows changed, or only an ERROR when the batch fails.
         /// </summary>
         private byte[] RunBatch(byte[] message)
         {
@@ -245,8 +246,11 @@ namespace WebServicesTesting.Stubs.SqlServer
                         }
                     }
                 }
-                catch (SqliteException exception)
+                catch (Exception exception)
                 {
+                    // the error takes the place of what was written of the reply
+                    writer.Flush();
+                    reply.SetLength(0);
                     WriteError(writer, exception.Message);
                     WriteDone(writer, 0x0002, 0, 0);
                 }
@@ -260,8 +264,6 @@ namespace WebServicesTesting.Stubs.SqlServer
         private static void WriteResultSet(BinaryWriter writer, SqliteDataReader reader)
         {
             byte[] kinds = new byte[reader.FieldCount];
-            writer.Write((byte)0x81);
-            writer.Write((ushort)kinds.Length);
             for (int i = 0; i < kinds.Length; i++)
             {
                 string declared = reader.GetDataTypeName(i).ToUpperInvariant();
@@ -269,6 +271,27 @@ namespace WebServicesTesting.Stubs.SqlServer
                     : declared.Contains("INT") ? Int4
                     : declared.Contains("REAL") || declared.Contains("FLOA") || declared.Contains("DOUB") ? Float8
                     : Text;
+            }
+            // the rows are read first: an integer column without a declared BIGINT (an expression
+            // such as MAX is typed "INTEGER") is sent as 8 bytes when one of its values needs them
+            List<object[]> rows = new List<object[]>();
+            while (reader.Read())
+            {
+                object[] row = new object[kinds.Length];
+                reader.GetValues(row);
+                rows.Add(row);
+                for (int i = 0; i < kinds.Length; i++)
+                {
+                    if (kinds[i] == Int4 && row[i] is long && ((long)row[i] < int.MinValue || (long)row[i] > int.MaxValue))
+                    {
+                        kinds[i] = Int8;
+                    }
+                }
+            }
+            writer.Write((byte)0x81);
+            writer.Write((ushort)kinds.Length);
+            for (int i = 0; i < kinds.Length; i++)
+            {
                 writer.Write((uint)0);
                 writer.Write((ushort)0x0001);
                 if (kinds[i] == Text)
@@ -286,17 +309,15 @@ namespace WebServicesTesting.Stubs.SqlServer
                 string name = reader.GetName(i);
                 WriteBVarChar(writer, name.Length > 128 ? name.Substring(0, 128) : name);
             }
-            long rows = 0;
-            while (reader.Read())
+            foreach (object[] row in rows)
             {
                 writer.Write((byte)0xD1);
                 for (int i = 0; i < kinds.Length; i++)
                 {
-                    WriteValue(writer, kinds[i], reader.GetValue(i));
+                    WriteValue(writer, kinds[i], row[i]);
                 }
-                rows++;
             }
-            WriteDone(writer, 0x0011, 0xC1, rows);
+            WriteDone(writer, 0x0011, 0xC1, rows.Count);
         }
 
         private static void WriteValue(BinaryWriter writer, byte kind, object value)

@@ -120,6 +120,21 @@ namespace WebServicesTesting.Tests
         }
 
         [TestMethod]
+        public void StandIn_MaxOverBigintIsInt64_AndTheNextQueryIsAnswered()
+        {
+            using (SqlDataReader reader = Read("SELECT MAX(Number) AS Top1 FROM Account"))
+            {
+                Assert.IsTrue(reader.Read());
+                Assert.AreEqual(5000000000L, reader["Top1"]);
+            }
+            using (SqlDataReader reader = Read("SELECT COUNT(*) FROM Person"))
+            {
+                Assert.IsTrue(reader.Read());
+                Assert.AreEqual(2, reader[0]);
+            }
+        }
+
+        [TestMethod]
         public void Verify_Results_TrueForMatchingRows_FalseForDifferingField()
         {
             object[] service = { new PersonRow { Name = "Bob", Age = "30" }, new PersonRow { Name = "Ann", Age = "25" } };
