@@ -57,17 +57,7 @@ namespace WebTestHost
             }
 
             Console.WriteLine("Request " + request.Url);
-            foreach (WebTestRequestPlugin plugin in rules.OfType<WebTestRequestPlugin>())
-            {
-                try
-                {
-                    plugin.PreRequest(webTest, new PreRequestEventArgs(webTest, request));
-                }
-                catch (Exception exception)
-                {
-                    PluginFailed(request, plugin, exception);
-                }
-            }
+            RunPlugins(rules, request, plugin => plugin.PreRequest(webTest, new PreRequestEventArgs(webTest, request)));
 
             WebTestResponse response = new WebTestResponse("");
             try
@@ -124,17 +114,7 @@ namespace WebTestHost
                 }
             }
 
-            foreach (WebTestRequestPlugin plugin in rules.OfType<WebTestRequestPlugin>())
-            {
-                try
-                {
-                    plugin.PostRequest(webTest, new PostRequestEventArgs(webTest, request));
-                }
-                catch (Exception exception)
-                {
-                    PluginFailed(request, plugin, exception);
-                }
-            }
+            RunPlugins(rules, request, plugin => plugin.PostRequest(webTest, new PostRequestEventArgs(webTest, request)));
             Console.WriteLine("  Outcome: " + request.Outcome);
             foreach (KeyValuePair<string, object> entry in webTest.Context)
             {
@@ -143,12 +123,22 @@ namespace WebTestHost
         }
 
         /// <summary>
-        /// A plug-in that throws is reported and fails its request; the run goes on.
+        /// Calls each plug-in; one that throws is reported and fails its request, and the run goes on.
         /// </summary>
-        private static void PluginFailed(WebTestRequest request, WebTestRequestPlugin plugin, Exception exception)
+        private static void RunPlugins(List<object> rules, WebTestRequest request, Action<WebTestRequestPlugin> call)
         {
-            Console.WriteLine("  " + plugin.GetType().Name + ": " + exception.Message);
-            request.Outcome = Outcome.Fail;
+            foreach (WebTestRequestPlugin plugin in rules.OfType<WebTestRequestPlugin>())
+            {
+                try
+                {
+                    call(plugin);
+                }
+                catch (Exception exception)
+                {
+                    Console.WriteLine("  " + plugin.GetType().Name + ": " + exception.Message);
+                    request.Outcome = Outcome.Fail;
+                }
+            }
         }
     }
 }
