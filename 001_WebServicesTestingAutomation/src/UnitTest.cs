@@ -103,7 +103,9 @@ namespace WebServicesTesting.Automation
             for (int i = 0; i < ArrgetAgeExpected.Length / 2; i++)
             {
                 // Each expected row is searched across every dictionary entry, so dictionary order
-                // does not matter here.
+                // does not matter here. A row whose key no entry has fails on the key.
+                int pass1 = -1;
+                int pass2 = -1;
                 foreach (KeyValuePair<int, string> kvp in ActualDic)
                 {
 
@@ -112,19 +114,19 @@ namespace WebServicesTesting.Automation
                     string ActKey = kvp.Key.ToString();
                     // Keys are compared as text, so the expected key must be written as
                     // int.ToString() renders it, e.g. "7" and not "07".
-                    int pass1 = string.Compare(ArrgetAgeExpected[i, 0], ActKey);
+                    pass1 = string.Compare(ArrgetAgeExpected[i, 0], ActKey);
 
-                    int pass2 = string.Compare(ArrgetAgeExpected[i, 1], kvp.Value);
+                    pass2 = string.Compare(ArrgetAgeExpected[i, 1], kvp.Value);
 
-                    // Once the key matches, its value is asserted, so a differing value fails.
+                    // Once the key matches, its value is asserted below, so a differing value fails.
                     if (pass1 == 0)
                     {
-                        Assert.AreEqual(0, pass1, "Expected dictionary key doesnt match with Actual dictionary key");
-                        Assert.AreEqual(0, pass2, "Expected dictionary value doesn't match with Actual dictionary key");
                         break;
                     }
 
                 }
+                Assert.AreEqual(0, pass1, "Expected dictionary key doesnt match with Actual dictionary key");
+                Assert.AreEqual(0, pass2, "Expected dictionary value doesn't match with Actual dictionary key");
             }
 
 
@@ -222,7 +224,7 @@ namespace WebServicesTesting.Automation
                 }
                 else
                 {
-                    Assert.Fail("Dataset does not matchexpected-" + NewColVal.ToString() + " Actual-" + OriginalColVal.ToString());
+                    Assert.Fail("Dataset does not matchexpected-" + string.Join(",", NewColVal) + " Actual-" + string.Join(",", OriginalColVal));
                 }
             }
         }
@@ -554,13 +556,13 @@ namespace WebServicesTesting.Automation
 
             XmlSerializer xmlSerializer = new XmlSerializer(ObjectType);
             // The C:\TestResults folder must exist already; StreamWriter does not create it.
-            StreamWriter expectedfile = new StreamWriter(@"C:\TestResults\"+methodName+"expected.xml");
+            using StreamWriter expectedfile = new StreamWriter(@"C:\TestResults\"+methodName+"expected.xml");
 
 
             xmlSerializer.Serialize(expectedfile, ExpectedDTOList);
             expectedfile.Close();
             XmlSerializer xmlSerializer1 = new XmlSerializer(ObjectType);
-            StreamWriter myWriter = new StreamWriter(@"C:\TestResults\" + methodName + "actual.xml");
+            using StreamWriter myWriter = new StreamWriter(@"C:\TestResults\" + methodName + "actual.xml");
            
 
             xmlSerializer1.Serialize(myWriter, ActualDTOList);
@@ -603,8 +605,8 @@ namespace WebServicesTesting.Automation
         /// <returns></returns>
         public DataSet ConvertQueryToDataset(string ConnectionString, string query)
         {
-            // The connection is not closed if Fill throws.
-            SqlConnection con = new SqlConnection(ConnectionString);
+            // The connection is released when the method ends, even if Fill throws.
+            using SqlConnection con = new SqlConnection(ConnectionString);
 
             String SqlCommand = query;
             con.Open();
@@ -798,15 +800,8 @@ namespace WebServicesTesting.Automation
                     if ((db_col_value == null) && (srv_val == null))
                         continue;
 
-                    // A failed assert is caught here, so mismatches only show up in the log
-                    // written below and never fail the test.
-                    try
-                    {
-                        Assert.AreEqual(db_col_value, srv_val, myInfo[j + 1].Name + " property value is not equal ");
-
-                    }
-                    catch {
-                    }
+                    // A mismatch fails the test; matching values are logged below.
+                    Assert.AreEqual(db_col_value, srv_val, myInfo[j + 1].Name + " property value is not equal ");
 
                     testcontext.WriteLine(db_col_value + " :database value," + srv_val + " :Services value  for property " + myInfo[j + 1].Name);
 
@@ -839,7 +834,7 @@ namespace WebServicesTesting.Automation
                     Assert.AreEqual(db_results[0], temp_item.Key, db_results.GetName(0) + " value does not matches");
                     testcontext.WriteLine(db_results[0] + " :database value," + temp_item.Key + " :Services value  for property " + db_results.GetName(0));
                     Assert.AreEqual(db_results[1], temp_item.Value, db_results.GetName(1) + "  does not matches");
-                    testcontext.WriteLine(db_results[0] + " :database value," + temp_item.Value + " :Services value  for property " + db_results.GetName(1));
+                    testcontext.WriteLine(db_results[1] + " :database value," + temp_item.Value + " :Services value  for property " + db_results.GetName(1));
                     dblength++;
                 }
             }
@@ -882,7 +877,7 @@ namespace WebServicesTesting.Automation
                     Assert.AreEqual(db_results[0], temp_item.Key, db_results.GetName(0) + " value does not matches");
                     testcontext.WriteLine(db_results[0] + " :database value," + temp_item.Key + " :Services value  for property " + db_results.GetName(0));
                     Assert.AreEqual(db_results[1], temp_item.Value, db_results.GetName(1) + "  does not matches");
-                    testcontext.WriteLine(db_results[0] + " :database value," + temp_item.Value + " :Services value  for property " + db_results.GetName(1));
+                    testcontext.WriteLine(db_results[1] + " :database value," + temp_item.Value + " :Services value  for property " + db_results.GetName(1));
                     dblength++;
                     testcontext.WriteLine("****************************************End of Iteration*****************************************************");
                 }
@@ -915,13 +910,12 @@ namespace WebServicesTesting.Automation
                 db_results.Read();
 
 
-                // A mismatch or an empty reader is caught and only logged, so this method never
-                // fails the test.
+                // A mismatch or an empty reader is logged and then fails the test.
                 Assert.AreEqual(db_results[0], srvc_results, "Value does not matches");
                 testcontext.WriteLine(db_results[0] + " :database value," + srvc_results + " :Services value ");
 
             }
-            catch { testcontext.WriteLine("Error occured during the result verification"); }
+            catch { testcontext.WriteLine("Error occured during the result verification"); throw; }
 
 
         }
@@ -948,7 +942,7 @@ namespace WebServicesTesting.Automation
                     Assert.AreEqual(db_results[0], temp_item.Key, db_results.GetName(0) + " value does not matches");
                     testcontext.WriteLine(db_results[0] + " :database value," + temp_item.Key + " :Services value  for property " + db_results.GetName(0));
                     Assert.AreEqual(db_results[1], temp_item.Value, db_results.GetName(1) + "  does not matches");
-                    testcontext.WriteLine(db_results[0] + " :database value," + temp_item.Value + " :Services value  for property " + db_results.GetName(1));
+                    testcontext.WriteLine(db_results[1] + " :database value," + temp_item.Value + " :Services value  for property " + db_results.GetName(1));
                     dblength++;
                 }
             }
@@ -1023,7 +1017,7 @@ namespace WebServicesTesting.Automation
             string connString = ConnString;
             string selectSql = Query;
             //Fetch DataTable
-            SqlConnection connection = new SqlConnection(connString);
+            using SqlConnection connection = new SqlConnection(connString);
             connection.Open();
             SqlDataAdapter adapter = new SqlDataAdapter(selectSql, connection);
             DataSet dataSet = new DataSet();
@@ -1031,7 +1025,7 @@ namespace WebServicesTesting.Automation
             // Only the first result set is returned. A query that returns no result set makes this
             // index throw.
             DataTable dataTable = dataSet.Tables[0];
-            // The connection is not closed if Open's follow-up Fill throws.
+            // The using declaration above releases the connection if Fill or this index throws.
             connection.Close();
             return dataTable;
 

@@ -175,18 +175,32 @@ namespace WebServicesTesting.Tests
         }
 
         [TestMethod]
-        public void Verify_Results_ObjAndString_ReadTheirRowsAndOnlyLog()
+        public void Verify_Results_ObjAndString_MatchingRowsPass_DifferingValueOrEmptyReaderFails()
         {
-            object[] service = { new PersonRow { Name = "Bob", Age = "30" }, new PersonRow { Name = "Ann", Age = "99" } };
+            object[] service = { new PersonRow { Name = "Bob", Age = "30" }, new PersonRow { Name = "Ann", Age = "25" } };
             using (SqlDataReader reader = Read("SELECT Name, Age FROM Person ORDER BY Id"))
             {
                 this.helper.Verify_Results_Obj(reader, service, this.TestContext);
                 Assert.IsFalse(reader.Read());
             }
+            ((PersonRow)service[1]).Age = "99";
+            using (SqlDataReader reader = Read("SELECT Name, Age FROM Person ORDER BY Id"))
+            {
+                StringAssert.Contains(Assert.ThrowsExactly<AssertFailedException>(
+                    () => this.helper.Verify_Results_Obj(reader, service, this.TestContext)).Message, "Age property value is not equal");
+            }
             using (SqlDataReader reader = Read("SELECT Name FROM Person ORDER BY Id"))
             {
                 this.helper.Verify_Results_String(reader, "Bob", this.TestContext);
                 Assert.AreEqual("Bob", reader[0]);
+            }
+            using (SqlDataReader reader = Read("SELECT Name FROM Person ORDER BY Id"))
+            {
+                Assert.ThrowsExactly<AssertFailedException>(() => this.helper.Verify_Results_String(reader, "Ann", this.TestContext));
+            }
+            using (SqlDataReader reader = Read("SELECT Name FROM Person WHERE Id = 99"))
+            {
+                Assert.ThrowsExactly<InvalidOperationException>(() => this.helper.Verify_Results_String(reader, "Bob", this.TestContext));
             }
         }
 

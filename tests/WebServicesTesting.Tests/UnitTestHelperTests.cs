@@ -69,7 +69,7 @@ namespace WebServicesTesting.Tests
         }
 
         [TestMethod]
-        public void CompareDictionaryWithExpectedArray_ChecksEveryRow_DifferingValueFails()
+        public void CompareDictionaryWithExpectedArray_ChecksEveryRow_DifferingValueOrMissingKeyFails()
         {
             Dictionary<int, string> actual = new Dictionary<int, string> { { 1, "a" }, { 2, "b" }, { 3, "c" } };
             this.helper.CompareDictionaryWithExpectedArray(actual, new string[,] { { "1", "a" }, { "2", "b" }, { "3", "c" } });
@@ -77,6 +77,9 @@ namespace WebServicesTesting.Tests
             AssertFailedException failure = Assert.ThrowsExactly<AssertFailedException>(
                 () => this.helper.CompareDictionaryWithExpectedArray(actual, new string[,] { { "1", "a" }, { "2", "b" }, { "3", "x" } }));
             StringAssert.Contains(failure.Message, "Expected dictionary value doesn't match");
+            failure = Assert.ThrowsExactly<AssertFailedException>(
+                () => this.helper.CompareDictionaryWithExpectedArray(actual, new string[,] { { "1", "a" }, { "4", "d" } }));
+            StringAssert.Contains(failure.Message, "Expected dictionary key doesnt match");
         }
 
         [TestMethod]
