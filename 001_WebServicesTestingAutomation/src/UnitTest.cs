@@ -244,8 +244,8 @@ namespace WebServicesTesting.Automation
             bool flag = false;
             try
             {
-                // The handler writes into this shared static field, so it is reset before each
-                // validation. Calls that run at the same time would share it.
+                // The handler writes into this static field, one for each thread, so it is reset
+                // before each validation.
                 UnitTest.Errormsg.Global = null;
 
                 //Set the validation settings.
@@ -262,10 +262,11 @@ namespace WebServicesTesting.Automation
                 doc.XmlResolver = null;
 
                 doc.LoadXml(requestXml);
-                // The request is written to a fixed temp file and read back through a validating
-                // reader. Two calls running at once would share this path.
-                doc.Save(@"C:\Windows\Temp\temp.xml");
-                XmlReader reader = XmlReader.Create(@"C:\Windows\Temp\temp.xml", settings);
+                // The request is written to a temp file of this call's own and read back through a
+                // validating reader.
+                string tempFile = @"C:\Windows\Temp\temp" + Guid.NewGuid().ToString("N") + ".xml";
+                doc.Save(tempFile);
+                XmlReader reader = XmlReader.Create(tempFile, settings);
 
                 // this is the object required to ensure complete validation.
                 XPathDocument document = new XPathDocument(reader);
@@ -284,7 +285,7 @@ namespace WebServicesTesting.Automation
                 reader.Close();
                 // This point is reached only on success. On an exception the reader stays open and
                 // the temp file remains.
-                File.Delete(@"C:\Windows\Temp\temp.xml");
+                File.Delete(tempFile);
                 return flag;
 
             }
@@ -1038,6 +1039,7 @@ namespace WebServicesTesting.Automation
         public class Errormsg
         {
 
+            [ThreadStatic]
             public static string Global = null;
         }
 

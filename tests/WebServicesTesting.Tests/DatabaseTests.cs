@@ -214,6 +214,35 @@ namespace WebServicesTesting.Tests
             Assert.AreEqual("True", webTest.Context["ParamsValidation"]);
             RuleTests.Validate(new UpdateDbValidation { ContextParam = "Params", ConnString = connString, Query = "SELECT Name, Age FROM Person WHERE Id = 2" }, webTest, "", "");
             Assert.AreEqual("False", webTest.Context["ParamsValidation"]);
+
+            webTest.Context["Params"] = "name - Bob, born - 1994-05-01";
+            RuleTests.Validate(new UpdateDbValidation { ContextParam = "Params", ConnString = connString, Query = "SELECT Name, '1994-05-01' FROM Person WHERE Id = 1" }, webTest, "", "");
+            Assert.AreEqual("True", webTest.Context["ParamsValidation"]);
+        }
+
+        [TestMethod]
+        public void DbValidationRules_ReleaseTheirConnection_OnAPoolOfOne()
+        {
+            string poolOfOne = connString + "Max Pool Size=1;Connect Timeout=2;";
+            WebTest webTest = new WebTest();
+            webTest.Context["Params"] = "name - Bob, age - 30";
+            webTest.Context["Rows"] = 1;
+            ValidationRule[] rules =
+            {
+                new DbInsertValidation { ContextParam = "Params", ConnString = poolOfOne, Query = "SELECT Name, Age FROM Person WHERE Id = 1" },
+                new UpdateDbValidation { ContextParam = "Params", ConnString = poolOfOne, Query = "SELECT Name, Age FROM Person WHERE Id = 1" },
+                new DeleteDbValidation { ContextParam = "Delete", ConnString = poolOfOne, Query = "SELECT * FROM Person WHERE Id = 99" },
+                new RowValidation { ContextParam = "Rows", ConnString = poolOfOne, Query = "SELECT * FROM Person WHERE Id = 1" },
+                new DataSetValidation { XPathExpression = "GetPeopleResult", ContextParam = "People", ConnString = poolOfOne, Query = "SELECT Id, Name FROM Person ORDER BY Id" },
+            };
+            foreach (ValidationRule rule in rules)
+            {
+                for (int run = 0; run < 2; run++)
+                {
+                    ValidationEventArgs e = RuleTests.Validate(rule, webTest, "", RuleTests.Soap(PeopleResult));
+                    Assert.IsTrue(e.IsValid, rule.GetType().Name + ": " + e.Message);
+                }
+            }
         }
 
         [TestMethod]

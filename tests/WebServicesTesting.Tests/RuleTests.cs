@@ -87,7 +87,9 @@ namespace WebServicesTesting.Tests
         {
             WebTest webTest = new WebTest();
             XPathExtraction rule = new XPathExtraction { XPathExpression = "//response:GetAgeResult", ContextParameterName = "Age" };
-            Assert.IsTrue(Extract(rule, webTest, "", Soap(AgeResponse)).Success);
+            Assert.IsTrue(Extract(rule, webTest, "", Soap(AgeResponse.Replace("30", "29"))).Success);
+            string soap12 = "<s:Envelope xmlns:s='http://www.w3.org/2003/05/soap-envelope'><s:Body>" + AgeResponse + "</s:Body></s:Envelope>";
+            Assert.IsTrue(Extract(rule, webTest, "", soap12).Success);
             Assert.AreEqual("30", webTest.Context["Age"]);
 
             Assert.IsTrue(Validate(new CompareContextParameterToDataField { ContextVariableName = "Age", DataFieldValue = "30" }, webTest, "", "").IsValid);
@@ -115,7 +117,7 @@ namespace WebServicesTesting.Tests
         }
 
         [TestMethod]
-        public void Exception_FaultTextValidatedIntoOutcome_MissingFaultFails()
+        public void Exception_FaultTextValidatedIntoOutcome_MissingFaultOrValueFails()
         {
             WebTest webTest = new WebTest();
             string fault = Soap("<s:Fault><faultcode>s:Client</faultcode><faultstring>Invalid age</faultstring></s:Fault>");
@@ -129,6 +131,8 @@ namespace WebServicesTesting.Tests
             webTest.Context["Error"] = "Other fault";
             Validate(new ExceptionValidation { ContextParam = "Error", ErrorMsg = "Invalid age" }, webTest, "", "");
             AssertOutcome(Outcome.Fail, new ExceptionPlugin { ContextParam = "Error" }, webTest);
+            AssertOutcome(Outcome.Fail, new ExceptionPlugin { ContextParam = "Missing" }, webTest);
+            Assert.AreEqual("False", webTest.Context["Exception Validation"]);
 
             Assert.IsFalse(Extract(new ExceptionExtraction { ContextParam = "Error" }, webTest, "", Soap(AgeResponse)).Success);
         }
@@ -145,10 +149,15 @@ namespace WebServicesTesting.Tests
             Assert.AreEqual("True", webTest.Context["ParamsValidation"]);
             Validate(new ParamValidation { ContextParam = "Params", ParamValues = "Bob, 31" }, webTest, "", "");
             Assert.AreEqual("False", webTest.Context["ParamsValidation"]);
+            webTest.Context["Params"] = "born - 2024-01-02";
+            Validate(new ParamValidation { ContextParam = "Params", ParamValues = "2024-01-02" }, webTest, "", "");
+            Assert.AreEqual("True", webTest.Context["ParamsValidation"]);
 
             webTest.Context["Params"] = "Bob";
             Assert.IsFalse(Validate(new ParamValidation { ContextParam = "Params", ParamValues = "Bob" }, webTest, "", "").IsValid);
-            Assert.IsFalse(Extract(new ParameterExtraction { XPathExpression = "GetAge", ContextParam = "Params" }, webTest, Soap("<GetAge/>"), "").Success);
+            Assert.IsTrue(Extract(new ParameterExtraction { XPathExpression = "GetAge", ContextParam = "Params" }, webTest, Soap("<GetAge/>"), "").Success);
+            Assert.AreEqual("", webTest.Context["Params"]);
+            Assert.AreEqual(0, webTest.Context["Parameter Count"]);
         }
 
         [TestMethod]
@@ -162,7 +171,7 @@ namespace WebServicesTesting.Tests
         }
 
         [TestMethod]
-        public void SchemaValidation_ValidBodyTrue_BrokenBodyFalseWithError()
+        public void SchemaValidation_ValidBodyTrue_BrokenBodyOrMissingXsdFalse()
         {
             WebTest webTest = new WebTest();
             SchemaValidation rule = new SchemaValidation { XsdPath = UnitTestHelperTests.WriteTempFile(UnitTestHelperTests.AgeSchema), TargetNameSpace = "http://tempuri.org/", ContextParam = "Age" };
@@ -172,6 +181,24 @@ namespace WebServicesTesting.Tests
             Validate(rule, webTest, "<GetAge xmlns='http://tempuri.org/'><age>old</age></GetAge>", "");
             Assert.AreEqual("False", webTest.Context["AgeValidation"]);
             StringAssert.StartsWith((string)webTest.Context["Schema  Error"], "FalseError Msg - ");
+
+            Validate(rule, webTest, "<GetAge xmlns='http://tempuri.org/'><age>30</age></GetAge>", "");
+            rule.XsdPath += ".missing";
+            Assert.IsFalse(Validate(rule, webTest, "<GetAge xmlns='http://tempuri.org/'><age>30</age></GetAge>", "").IsValid);
+            Assert.AreEqual("False", webTest.Context["AgeValidation"]);
+        }
+
+        [TestMethod]
+        public void SchemaValidation_ConcurrentRuns_EachGetsItsOwnResult()
+        {
+            string xsd = UnitTestHelperTests.WriteTempFile(UnitTestHelperTests.AgeSchema);
+            System.Threading.Tasks.Parallel.For(0, 200, i =>
+            {
+                WebTest webTest = new WebTest();
+                string age = i % 2 == 0 ? "30" : "old";
+                Validate(new SchemaValidation { XsdPath = xsd, TargetNameSpace = "http://tempuri.org/", ContextParam = "Age" }, webTest, "<GetAge xmlns='http://tempuri.org/'><age>" + age + "</age></GetAge>", "");
+                Assert.AreEqual(i % 2 == 0 ? "True" : "False", webTest.Context["AgeValidation"]);
+            });
         }
 
         [TestMethod]
@@ -210,6 +237,8 @@ namespace WebServicesTesting.Tests
             Extract(new CacheExtraction { XPathExpression = "GetAgeResult", ContextParam = "Second" }, webTest, "", Soap(AgeResponse));
             Assert.AreEqual("30", webTest.Context["First"]);
             Assert.AreEqual("0.01", webTest.Context["Delay"]);
+            Extract(new CacheExtraction { XPathExpression = "GetAgeResult", ContextParam = "Declared" }, webTest, "", "<?xml version='1.0' encoding='utf-8'?>" + Soap(AgeResponse));
+            Assert.AreEqual("30", webTest.Context["Declared"]);
             new DelayPlugin().PostRequest(webTest, new PostRequestEventArgs(webTest, Request("")));
 
             CacheOutcomePlugin outcome = new CacheOutcomePlugin { ContextParam1 = "First", ContextParam2 = "Second", ContextParam3 = "Third" };
@@ -218,6 +247,7 @@ namespace WebServicesTesting.Tests
 
             Extract(new CacheExtraction { XPathExpression = "GetAgeResult", ContextParam = "Third" }, webTest, "", Soap(AgeResponse));
             AssertOutcome(Outcome.Fail, outcome, webTest);
+            AssertOutcome(Outcome.Fail, new CacheOutcomePlugin { ContextParam1 = "Missing", ContextParam2 = "Second", ContextParam3 = "Third" }, webTest);
         }
     }
 }

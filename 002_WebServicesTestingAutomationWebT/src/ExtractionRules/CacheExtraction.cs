@@ -70,14 +70,14 @@ namespace WebServicesTesting.Automation.WebTest.ExtractionRules
                 namespaceManager.AddNamespace("s", doc.DocumentElement.NamespaceURI);
                 XPathNavigator nav = doc.CreateNavigator();
 
-                XmlNode node = doc.FirstChild;
+                XmlNode node = doc.DocumentElement;
                 string nodeName = null;
                 string nodeValue = null;
 
-                // Only the last child is followed at each level, starting from the document's
-                // first child, so a matching element on any other branch is never reached. The
-                // loop stops at a node without children and never compares that node's name, so
-                // only an element with children, such as its text, can match.
+                // Only the last child is followed at each level, starting from the document
+                // element (past any XML declaration), so a matching element on any other branch
+                // is never reached. The loop stops at a node without children and never compares
+                // that node's name, so only an element with children, such as its text, can match.
                 while (node.HasChildNodes)
                 {
                     nodeName = node.Name;

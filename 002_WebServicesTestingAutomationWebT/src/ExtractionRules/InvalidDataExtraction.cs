@@ -71,9 +71,9 @@ namespace WebServicesTesting.Automation.WebTest.ExtractionRules
                 }
 
                 // The expression must return a node set. A number or string result leaves the
-                // iterator null, and the Count check then throws.
+                // iterator null, which counts as no match.
                 XPathNodeIterator iterator = navigator.Evaluate(Tag, nsmgr) as XPathNodeIterator;
-                if (iterator.Count > 0)
+                if (iterator != null && iterator.Count > 0)
                 {
                     string itervalue = string.Empty;
 
@@ -84,13 +84,12 @@ namespace WebServicesTesting.Automation.WebTest.ExtractionRules
                     }
 
                     e.Success = true;
-                    // Context.Add throws if the name is already present, so running the test again
-                    // in the same context fails the extraction.
-                    e.WebTest.Context.Add(this.ContextParameterName, itervalue);
+                    // A value already under the name, such as from an earlier run, is replaced.
+                    e.WebTest.Context[this.ContextParameterName] = itervalue;
                 }
                 else
                 {
-                    e.WebTest.Context.Add(this.ContextParameterName, "No Response From Service-Invalid Data");
+                    e.WebTest.Context[this.ContextParameterName] = "No Response From Service-Invalid Data";
                     // When nothing matches, the request is failed through its outcome while the
                     // extraction itself still succeeds.
                     e.Request.Outcome = Outcome.Fail;

@@ -94,9 +94,8 @@ namespace WebServicesTesting.Automation.WebTest.ExtractionRules
                         // - 1, b - 2".
                         paramNameValue += paramList[i].Name + " - "+ paramList[i].InnerText.ToString() + ", ";
                     }
-                // Removes the final ", ". With zero children the string is empty, Length-2 is
-                // negative, Substring throws, and the extraction fails.
-                paramNameValue = paramNameValue.Substring(0,paramNameValue.Length-2);
+                // Removes the final ", ". With zero children the string stays empty.
+                paramNameValue = paramNameValue.Substring(0,Math.Max(0, paramNameValue.Length-2));
                 
                 e.WebTest.Context[ContextParam] = paramNameValue;
 

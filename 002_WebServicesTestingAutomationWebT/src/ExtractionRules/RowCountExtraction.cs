@@ -86,7 +86,9 @@ namespace WebServicesTesting.Automation.WebTest.ExtractionRules
                 }
 
                // ChildNodes also counts text nodes, so a leaf element that contains text gives 1.
-               // An element with no match ends at a leaf and stores 0 or 1.
+               // With no element of that name on the path the extraction fails.
+               if (nodes.Name != xPathExpression)
+                   throw new XmlException("No element " + xPathExpression + " found in the response");
                XmlNodeList list = nodes.ChildNodes;
                var listCount = list.Count;
                                    

@@ -20,9 +20,8 @@ namespace WebServicesTesting.Automation.WebTest.ExtractionRules
           {
                XmlDocument document = e.Response.XmlDocument;
                XmlNamespaceManager nsManager = new XmlNamespaceManager(document.NameTable);
-               // Body is looked up under the SOAP 1.1 envelope namespace only, so a SOAP 1.2
-               // envelope leaves node null and throws on the next line.
-               nsManager.AddNamespace("soap", "http://schemas.xmlsoap.org/soap/envelope/");
+               // Body is looked up under the envelope's own namespace, SOAP 1.1 or 1.2.
+               nsManager.AddNamespace("soap", document.DocumentElement.NamespaceURI);
                System.Xml.XPath.XPathNavigator xp = document.CreateNavigator();
 
                XmlNode node = document.SelectSingleNode("//soap:Body", nsManager);
@@ -36,11 +35,11 @@ namespace WebServicesTesting.Automation.WebTest.ExtractionRules
                     //check for a default namespace being specified
                }
                // An expression that yields a number, string or boolean is not an iterator, so
-               // iterator is null and Count throws.
+               // iterator is null and the rule fails as for no result.
                XPathNodeIterator iterator = xp.Evaluate(xPathExpression, nsManager) as XPathNodeIterator;
 
                //store the context parameter for use later if we have it.
-               if (iterator.Count > 0)
+               if (iterator != null && iterator.Count > 0)
                {
                     string result = string.Empty;
 
@@ -51,9 +50,8 @@ namespace WebServicesTesting.Automation.WebTest.ExtractionRules
                          result = result + iterator.Current.Value;
                     }
                     e.Success = true;
-                    // Add throws if ContextParameterName already exists in the context, such as
-                    // when the rule runs again in a loop.
-                    e.WebTest.Context.Add(this.ContextParameterName, result);
+                    // A value from an earlier run, such as in a loop, is replaced.
+                    e.WebTest.Context[this.ContextParameterName] = result;
                }
                else
                {

@@ -91,7 +91,7 @@ namespace WebServicesTesting.Automation.WebTest.PlugIns
                 // Fails when the value under ContextParam1 differs from ContextParam2, and passes
                 // only when it matches ContextParam2 but differs from ContextParam3. Equals is
                 // object equality, so a string "5" and an int 5 count as different. A missing key
-                // in ContextParam1 makes the call throw.
+                // in ContextParam1 makes the call throw and fail the request.
                 if (!((e.WebTest.Context[this.ContextParam1]).Equals(e.WebTest.Context[this.ContextParam2])))
                 {
                     e.Request.Outcome = Outcome.Fail;
@@ -110,9 +110,9 @@ namespace WebServicesTesting.Automation.WebTest.PlugIns
             }
             catch (Exception exception)
             {
-                // Any exception is caught here and the message is built but not stored, so the
-                // request keeps whatever outcome it had before.
+                // Any exception, such as a missing key in ContextParam1, fails the request.
                 exceptionMessage = String.Format(CultureInfo.CurrentCulture, "{{ValidationRule1}} Exception: {0}", exception.Message.ToString()); // Replace macros in string
+                e.Request.Outcome = Outcome.Fail;
             }
         }
     }

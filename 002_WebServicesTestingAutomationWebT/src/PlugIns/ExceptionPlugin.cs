@@ -62,6 +62,9 @@ namespace WebServicesTesting.Automation.WebTest.PlugIns
         }
             catch (Exception)
             {
+                // A missing or non-text value fails the request like any other value.
+                e.Request.Outcome = Outcome.Fail;
+                e.WebTest.Context["Exception Validation"] = "False";
             }
 
         }

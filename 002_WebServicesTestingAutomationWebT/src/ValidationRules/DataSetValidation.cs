@@ -151,7 +151,7 @@ namespace WebServicesTesting.Automation.WebTest.ValidationRules
                 string connString = ConnString;
                 string query = Query; // extract parameter
                 //connection and adapter to a data table
-                SqlConnection conn = new SqlConnection(connString);
+                using SqlConnection conn = new SqlConnection(connString);
                 conn.Open();
                 SqlDataAdapter dacus = new SqlDataAdapter(query, conn);
                 DataSet dscus = new DataSet();

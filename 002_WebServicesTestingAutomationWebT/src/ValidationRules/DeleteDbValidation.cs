@@ -66,7 +66,7 @@ namespace WebServicesTesting.Automation.WebTest.ValidationRules
             {
                 string connectionString = this.ConnString;
                 string SqlQuery = this.Query;
-                SqlConnection sqlConnection1 = new SqlConnection(connectionString);
+                using SqlConnection sqlConnection1 = new SqlConnection(connectionString);
                 sqlConnection1.Open();
                 SqlDataAdapter cmd = new SqlDataAdapter(SqlQuery, sqlConnection1);
                 DataSet ds = new DataSet();

@@ -61,8 +61,8 @@ namespace WebServicesTesting.Automation.WebTest.ValidationRules
                 foreach (string s in parameSetList)
                 {
                     // An item without '-' has no [1] element, so it throws and the rule becomes
-                    // invalid. Anything after a second '-' is dropped.
-                    paramter = s.Split('-');
+                    // invalid. A '-' inside the value stays part of it.
+                    paramter = s.Split('-', 2);
                     paramterType = paramterType + paramter[1] + ",";
                 }
 

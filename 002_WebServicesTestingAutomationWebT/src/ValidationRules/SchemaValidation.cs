@@ -94,11 +94,12 @@ namespace WebServicesTesting.Automation.WebTest.ValidationRules
                 
                 doc.LoadXml(strBodyText);
                 
-                // The request body is written to a fixed temp path and read back through a
-                // validating reader; concurrent runs share this one file.
-                doc.Save("C:\\Windows\\Temp\\temp.xml");
+                // The request body is written to a temp file of this run's own and read back
+                // through a validating reader.
+                string tempFile = "C:\\Windows\\Temp\\temp" + Guid.NewGuid().ToString("N") + ".xml";
+                doc.Save(tempFile);
 
-                XmlReader reader = XmlReader.Create("C:\\Windows\\Temp\\temp.xml", settings);
+                XmlReader reader = XmlReader.Create(tempFile, settings);
                 
                 // Building the XPathDocument reads the whole file, and that read is what triggers
                 // the schema validation events.
@@ -122,7 +123,7 @@ namespace WebServicesTesting.Automation.WebTest.ValidationRules
                 reader.Close();
 
                 // delete the sample xml file
-                File.Delete("C:\\Windows\\Temp\\temp.xml");
+                File.Delete(tempFile);
 
             }
             catch (System.Xml.Schema.XmlSchemaValidationException ex)
@@ -132,8 +133,10 @@ namespace WebServicesTesting.Automation.WebTest.ValidationRules
             }
             catch (Exception ex)
             {
-                // This branch sets neither IsValid nor the "Validation" key, so the rule still
-                // counts as valid.
+                // An unreadable schema, a malformed body or a request without a text body fails
+                // the rule and stores "False".
+                e.WebTest.Context[ContextParam + "Validation"] = "False";
+                e.IsValid = false;
                 e.Message = string.Format(System.Globalization.CultureInfo.CurrentCulture,
                                  "{0} Exception:", ex.Message.ToString());
             }
@@ -142,11 +145,13 @@ namespace WebServicesTesting.Automation.WebTest.ValidationRules
 
 
     /// <summary>
-    /// Holds the last schema error message in a static field shared across the process.
+    /// Holds the last schema error message in a static field of its own for each thread, so
+    /// concurrent runs do not overwrite each other's message.
     /// </summary>
     public class Errormsg
 {
 public Errormsg() {}
+[ThreadStatic]
 public static string Global=null;
 }
 
