@@ -41,29 +41,29 @@ namespace WebServicesTesting.Automation
         /// Compares two Strings for Pass/Fail 
         /// </summary>
         /// <param name="condition"></param>
-        /// <param name="ArrgetAgeExpected"></param>
-        /// <param name="getAgeActual"></param>
+        /// <param name="expected"></param>
+        /// <param name="actual"></param>
         /// 
         #region generic use methods
-        public void CompareString(int condition, string ArrgetAgeExpected, string getAgeActual)
+        public void CompareString(int condition, string expected, string actual)
         {
 
-            int pass = getAgeActual.Trim().CompareTo(ArrgetAgeExpected.Trim().ToString());
-            Assert.AreEqual(0, pass, "Expected String:" + ArrgetAgeExpected.Trim().ToString() + " doesn't match with Actual String: " + getAgeActual);
+            int pass = actual.Trim().CompareTo(expected.Trim().ToString());
+            Assert.AreEqual(0, pass, "Expected String:" + expected.Trim().ToString() + " doesn't match with Actual String: " + actual);
 
         }
         /// <summary>
         /// Compares two String Arrays element by element
         /// </summary>
         /// <param name="condition"></param>
-        /// <param name="ArrgetAgeExpected"></param>
-        /// <param name="ArrgetAgeActual"></param>
-        public void CompareString(int condition, string[] ArrgetAgeExpected, string[] ArrgetAgeActual)
+        /// <param name="expected"></param>
+        /// <param name="actual"></param>
+        public void CompareString(int condition, string[] expected, string[] actual)
         {
 
-            for (int i = 0; i < ArrgetAgeExpected.Length; i++)
+            for (int i = 0; i < expected.Length; i++)
             {
-                int pass = ArrgetAgeActual[i].CompareTo(ArrgetAgeExpected[i].Trim().ToString());
+                int pass = actual[i].CompareTo(expected[i].Trim().ToString());
                 if (pass != 0)
                 {
                     Assert.AreEqual(0, pass, "Expected String Array doesn't match with Actual String Array");
@@ -78,12 +78,12 @@ namespace WebServicesTesting.Automation
         /// Compares a String with an String Array Index Zero
         /// </summary>
         /// <param name="condition"></param>
-        /// <param name="ArrgetAgeExpected"></param>
-        /// <param name="getAgeActual"></param>
-        public void CompareString(int condition, string[] ArrgetAgeExpected, string getAgeActual)
+        /// <param name="expected"></param>
+        /// <param name="actual"></param>
+        public void CompareString(int condition, string[] expected, string actual)
         {
 
-            int pass = getAgeActual.Trim().CompareTo(ArrgetAgeExpected[0].Trim().ToString());
+            int pass = actual.Trim().CompareTo(expected[0].Trim().ToString());
             Assert.AreEqual(0, pass, "Expected String Array doesn't match with Actual String");
 
 
@@ -94,13 +94,13 @@ namespace WebServicesTesting.Automation
         /// Compares Dictionary with respect to element in the expected array
         /// </summary>
         /// <param name="ActualDic"></param>
-        /// <param name="ArrgetAgeExpected"></param>
-        public void CompareDictionaryWithExpectedArray(Dictionary<int, string> ActualDic, string[,] ArrgetAgeExpected)
+        /// <param name="expected"></param>
+        public void CompareDictionaryWithExpectedArray(Dictionary<int, string> ActualDic, string[,] expected)
         {
 
             // Length counts every cell of the two-column array, so a 3x2 array gives 6 / 2 = 3
             // and every row is visited.
-            for (int i = 0; i < ArrgetAgeExpected.Length / 2; i++)
+            for (int i = 0; i < expected.Length / 2; i++)
             {
                 // Each expected row is searched across every dictionary entry, so dictionary order
                 // does not matter here. A row whose key no entry has fails on the key.
@@ -114,9 +114,9 @@ namespace WebServicesTesting.Automation
                     string ActKey = kvp.Key.ToString();
                     // Keys are compared as text, so the expected key must be written as
                     // int.ToString() renders it, e.g. "7" and not "07".
-                    pass1 = string.Compare(ArrgetAgeExpected[i, 0], ActKey);
+                    pass1 = string.Compare(expected[i, 0], ActKey);
 
-                    pass2 = string.Compare(ArrgetAgeExpected[i, 1], kvp.Value);
+                    pass2 = string.Compare(expected[i, 1], kvp.Value);
 
                     // Once the key matches, its value is asserted below, so a differing value fails.
                     if (pass1 == 0)

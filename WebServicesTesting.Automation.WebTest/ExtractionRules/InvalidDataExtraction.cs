@@ -19,7 +19,7 @@ namespace WebServicesTesting.Automation.WebTest.ExtractionRules
 
         [Description("If True, the extraction rule fails if not found.")]
         [DefaultValue(true)]
-        private string Tag;
+        private string xPathExpression;
 
         public InvalidDataExtraction()
         { }
@@ -29,11 +29,11 @@ namespace WebServicesTesting.Automation.WebTest.ExtractionRules
         {
             get
             {
-                return this.Tag;
+                return this.xPathExpression;
             }
             set
             {
-                this.Tag = value;
+                this.xPathExpression = value;
             }
 
         }
@@ -72,7 +72,7 @@ namespace WebServicesTesting.Automation.WebTest.ExtractionRules
 
                 // The expression must return a node set. A number or string result leaves the
                 // iterator null, which counts as no match.
-                XPathNodeIterator iterator = navigator.Evaluate(Tag, nsmgr) as XPathNodeIterator;
+                XPathNodeIterator iterator = navigator.Evaluate(xPathExpression, nsmgr) as XPathNodeIterator;
                 if (iterator != null && iterator.Count > 0)
                 {
                     string itervalue = string.Empty;
