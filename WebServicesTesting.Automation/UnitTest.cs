@@ -270,7 +270,6 @@ namespace WebServicesTesting.Automation
 
                 // this is the object required to ensure complete validation.
                 XPathDocument document = new XPathDocument(reader);
-                XPathNavigator navigator = document.CreateNavigator();
 
                 // Only the last error message is kept; any message at all means the document
                 // failed.
@@ -474,12 +473,10 @@ namespace WebServicesTesting.Automation
         public List<T> DTO_PopulateObject<T>(object DTOObject, object myObj)
         {
 
-            Type typ = DTOObject.GetType();
             List<T> mylistexp = new List<T>();
             System.Reflection.PropertyInfo[] srcFields = myObj.GetType().GetProperties();
             // Every public property of myObj must also exist on DTOObject by name; otherwise
             // myInfo2 is null and the read throws.
-            System.Reflection.PropertyInfo[] ExpDTOFields = DTOObject.GetType().GetProperties();
 
             foreach (System.Reflection.PropertyInfo info in srcFields)
             {
@@ -609,9 +606,8 @@ namespace WebServicesTesting.Automation
             // The connection is released when the method ends, even if Fill throws.
             using SqlConnection con = new SqlConnection(ConnectionString);
 
-            String SqlCommand = query;
             con.Open();
-            SqlDataAdapter sda = new SqlDataAdapter(SqlCommand, con);
+            SqlDataAdapter sda = new SqlDataAdapter(query, con);
             DataSet ds = new DataSet();
             sda.Fill(ds);
             con.Close();
@@ -1014,13 +1010,10 @@ namespace WebServicesTesting.Automation
         /// <returns></returns>
         public DataTable GetDataTable(string ConnString, string Query)
         {
-            //Create SELECT query
-            string connString = ConnString;
-            string selectSql = Query;
             //Fetch DataTable
-            using SqlConnection connection = new SqlConnection(connString);
+            using SqlConnection connection = new SqlConnection(ConnString);
             connection.Open();
-            SqlDataAdapter adapter = new SqlDataAdapter(selectSql, connection);
+            SqlDataAdapter adapter = new SqlDataAdapter(Query, connection);
             DataSet dataSet = new DataSet();
             adapter.Fill(dataSet);
             // Only the first result set is returned. A query that returns no result set makes this

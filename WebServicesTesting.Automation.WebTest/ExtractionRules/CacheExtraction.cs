@@ -68,7 +68,6 @@ namespace WebServicesTesting.Automation.WebTest.ExtractionRules
                 XmlDocument doc = e.Response.XmlDocument;
                 XmlNamespaceManager namespaceManager = new XmlNamespaceManager(doc.NameTable);
                 namespaceManager.AddNamespace("s", doc.DocumentElement.NamespaceURI);
-                XPathNavigator nav = doc.CreateNavigator();
 
                 XmlNode node = doc.DocumentElement;
                 string nodeName = null;

@@ -58,7 +58,6 @@ namespace WebServicesTesting.Automation.WebTest.ExtractionRules
                 // The prefix "s" is bound to the namespace of the root element, so the Body and
                 // Fault steps match whatever envelope namespace the response uses.
                 nsmgr.AddNamespace("s", xmlDoc.DocumentElement.NamespaceURI);
-                XPathNavigator navigator = xmlDoc.CreateNavigator();
                 // The faultstring step has no prefix, so it matches only a faultstring element
                 // with no namespace. A response without a fault yields null, and the next line
                 // then throws into the catch.

@@ -68,7 +68,6 @@ namespace WebServicesTesting.Automation.WebTest.ExtractionRules
                 XmlDocument xmlDoc = e.Response.XmlDocument;
                 XmlNamespaceManager nsmgr = new XmlNamespaceManager(xmlDoc.NameTable);
                 nsmgr.AddNamespace("s", xmlDoc.DocumentElement.NamespaceURI);
-                XPathNavigator navigator = xmlDoc.CreateNavigator();
                 XmlNode nodes = xmlDoc.SelectSingleNode("//s:Body", nsmgr);
                 
                 string xpath = null;
@@ -89,11 +88,9 @@ namespace WebServicesTesting.Automation.WebTest.ExtractionRules
                // With no element of that name on the path the extraction fails.
                if (nodes.Name != xPathExpression)
                    throw new XmlException("No element " + xPathExpression + " found in the response");
-               XmlNodeList list = nodes.ChildNodes;
-               var listCount = list.Count;
                                    
                 // The value is stored as an int, not as a string.
-                e.WebTest.Context[this.ContextParam] = listCount;
+                e.WebTest.Context[this.ContextParam] = nodes.ChildNodes.Count;
 
             }
             catch (Exception exception)

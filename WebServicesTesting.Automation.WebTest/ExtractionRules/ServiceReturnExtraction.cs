@@ -68,7 +68,6 @@ namespace WebServicesTesting.Automation.WebTest.ExtractionRules
                 XmlDocument xmlDoc = e.Response.XmlDocument;
                 XmlNamespaceManager nsmgr = new XmlNamespaceManager(xmlDoc.NameTable);
                 nsmgr.AddNamespace("s", xmlDoc.DocumentElement.NamespaceURI);
-                XPathNavigator navigator = xmlDoc.CreateNavigator();
                 XmlNode nodes = xmlDoc.SelectSingleNode("//s:Body", nsmgr);
                 
                 string xpath = null;

@@ -52,7 +52,6 @@ namespace WebServicesTesting.Automation.WebTest.ExtractionRules
 
                 XmlNamespaceManager namespaceManager = new XmlNamespaceManager(doc.NameTable);
                 namespaceManager.AddNamespace("s", doc.DocumentElement.NamespaceURI);
-                System.Xml.XPath.XPathNavigator xPathNavigator = doc.CreateNavigator();
                 
                 XmlNode node = doc.SelectSingleNode("//s:Body", namespaceManager);
 
@@ -78,7 +77,6 @@ namespace WebServicesTesting.Automation.WebTest.ExtractionRules
                 int count = node.ChildNodes.Count;
                 string paramNameValue = "";
 
-                string[] paramValue = new string[count];
                 XmlNodeList paramList = node.ChildNodes;
                 
                 // pass the parameter count to the context

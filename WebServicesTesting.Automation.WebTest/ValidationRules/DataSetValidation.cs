@@ -75,7 +75,6 @@ namespace WebServicesTesting.Automation.WebTest.ValidationRules
                 System.Xml.XmlDocument responseBody = e.Response.XmlDocument;
                 XmlNamespaceManager namespaceManager = new XmlNamespaceManager(responseBody.NameTable);
                 namespaceManager.AddNamespace("s", responseBody.DocumentElement.NamespaceURI);
-                System.Xml.XPath.XPathNavigator rootnavigator = responseBody.CreateNavigator();
                 XmlNode node = responseBody.SelectSingleNode("//s:Body", namespaceManager);
 
                 // get the node matching to the xpath expression
@@ -118,7 +117,7 @@ namespace WebServicesTesting.Automation.WebTest.ValidationRules
                     // children, the arrays stay null and the later indexing throws.
                     if (i==0)
                     {
-                       childList = (XmlNode)parentList.Item(i);
+                       childList = parentList.Item(i);
                        parentCount = childList.ChildNodes.Count;
                        // initialize string array for column names
                        parentColName =new string[parentCount];
@@ -148,12 +147,10 @@ namespace WebServicesTesting.Automation.WebTest.ValidationRules
 
                 // prepare the data set for validation
 
-                string connString = ConnString;
-                string query = Query; // extract parameter
                 //connection and adapter to a data table
-                using SqlConnection conn = new SqlConnection(connString);
+                using SqlConnection conn = new SqlConnection(ConnString);
                 conn.Open();
-                SqlDataAdapter dacus = new SqlDataAdapter(query, conn);
+                SqlDataAdapter dacus = new SqlDataAdapter(Query, conn);
                 DataSet dscus = new DataSet();
                 dacus.Fill(dscus);
                 DataTable dtCus = dscus.Tables[0];

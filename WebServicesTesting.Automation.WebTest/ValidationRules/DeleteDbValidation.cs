@@ -64,11 +64,9 @@ namespace WebServicesTesting.Automation.WebTest.ValidationRules
         {
             try
             {
-                string connectionString = this.ConnString;
-                string SqlQuery = this.Query;
-                using SqlConnection sqlConnection1 = new SqlConnection(connectionString);
+                using SqlConnection sqlConnection1 = new SqlConnection(this.ConnString);
                 sqlConnection1.Open();
-                SqlDataAdapter cmd = new SqlDataAdapter(SqlQuery, sqlConnection1);
+                SqlDataAdapter cmd = new SqlDataAdapter(this.Query, sqlConnection1);
                 DataSet ds = new DataSet();
                 cmd.Fill(ds);
                 DataTable dt = ds.Tables[0];

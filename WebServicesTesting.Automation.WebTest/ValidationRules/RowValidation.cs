@@ -58,12 +58,10 @@ namespace WebServicesTesting.Automation.WebTest.ValidationRules
         {
             try
             {
-                string connString = ConnString;
-                string query = Query; // extract parameter
                 //connection and adapter to a data table
-                using SqlConnection conn = new SqlConnection(connString);
+                using SqlConnection conn = new SqlConnection(ConnString);
                 conn.Open();
-                SqlDataAdapter dacus = new SqlDataAdapter(query, conn);
+                SqlDataAdapter dacus = new SqlDataAdapter(Query, conn);
                 DataSet dscus = new DataSet();
                 dacus.Fill(dscus);
                 // Only the first result set is read; a query with no result set throws here and

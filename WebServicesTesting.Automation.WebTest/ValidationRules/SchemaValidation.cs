@@ -105,7 +105,6 @@ namespace WebServicesTesting.Automation.WebTest.ValidationRules
                 // the schema validation events.
                 XPathDocument doc1 = new XPathDocument(reader);
 
-                XPathNavigator rootnavigator = doc1.CreateNavigator();
 
                 // Pass the error message to the context
                 if (Errormsg.Global != null)
