@@ -24,7 +24,7 @@ namespace WebServicesTesting.Tests
     }
 
     /// <summary>
-    /// Database jobs against the SQL Server stand-in, started once for this class on a free port.
+    /// Database helpers and rules against the SQL Server stand-in, started once for this class on a free port.
     /// </summary>
     [TestClass]
     public class DatabaseTests
