@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Web;
 using System.Xml;
-using System.Xml.XPath;
 using Microsoft.VisualStudio.TestTools.WebTesting;
 
 namespace WebServicesTesting.Automation.WebTest.ExtractionRules

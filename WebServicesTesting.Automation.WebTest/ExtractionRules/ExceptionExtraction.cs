@@ -1,6 +1,5 @@
 using System;
 using System.Xml;
-using System.Xml.XPath;
 using System.ComponentModel;
 using System.Globalization;
 using Microsoft.VisualStudio.TestTools.WebTesting;

@@ -3,7 +3,6 @@ using System.Xml;
 using System.ComponentModel;
 using Microsoft.VisualStudio.TestTools.WebTesting;
 using System.Globalization;
-using System.Xml.XPath;
 
 namespace WebServicesTesting.Automation.WebTest.ExtractionRules
 {
